@@ -207,8 +207,12 @@ public class DanganronpaVotesPlugin : BasePlugin
             if (!File.Exists(Path.Combine(AudioPath, file))) missing.Add(file);
         if (missing.Count == 0) return;
 
+        // This environment variable, when set, points the download at another copy of the release.
+        string baseUrl = Environment.GetEnvironmentVariable("DANGANRONPAVOTES_AUDIO_URL");
+        if (string.IsNullOrEmpty(baseUrl)) baseUrl = AudioBaseUrl;
+
         _downloadRunning = true;
-        Log.LogInfo($"{missing.Count} audio files are missing, downloading from {AudioBaseUrl} ...");
+        Log.LogInfo($"{missing.Count} audio files are missing, downloading from {baseUrl} ...");
 
         Task.Run(async () =>
         {
@@ -226,7 +230,7 @@ public class DanganronpaVotesPlugin : BasePlugin
                         // Each file is written to a ".part" file and then moved into place. An
                         // interrupted download therefore never leaves a truncated wav under the
                         // real name, which the existence check would otherwise skip forever.
-                        byte[] data = await http.GetByteArrayAsync(AudioBaseUrl + file);
+                        byte[] data = await http.GetByteArrayAsync(baseUrl + file);
                         File.WriteAllBytes(tmp, data);
                         if (File.Exists(dest)) File.Delete(dest);
                         File.Move(tmp, dest);
