@@ -5,12 +5,12 @@ namespace BepInEx.Logging;
 
 public class ManualLogSource
 {
+    private readonly string _sourceName;
+
     public ManualLogSource(string sourceName)
     {
-        SourceName = sourceName;
+        _sourceName = sourceName;
     }
-
-    public string SourceName { get; }
 
     public void LogInfo(object data) => Write("Info", data);
 
@@ -18,5 +18,5 @@ public class ManualLogSource
 
     public void LogError(object data) => Write("Error", data);
 
-    private void Write(string level, object data) => Console.WriteLine($"[{level,-7}:{SourceName}] {data}");
+    private void Write(string level, object data) => Console.WriteLine($"[{level,-7}:{_sourceName}] {data}");
 }

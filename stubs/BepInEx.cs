@@ -9,14 +9,10 @@ public class BepInPluginAttribute : Attribute
 {
     public BepInPluginAttribute(string GUID, string Name, string Version)
     {
-        this.GUID = GUID;
         this.Name = Name;
-        this.Version = Version;
     }
 
-    public string GUID { get; }
     public string Name { get; }
-    public string Version { get; }
 }
 
 public static class Paths

@@ -32,9 +32,7 @@ public class GameObject : Object
     {
         if (typeof(MonoBehaviour).IsAssignableFrom(typeof(T)) && !ClassInjector.Registered.Contains(typeof(T)))
             throw new InvalidOperationException($"{typeof(T)} is not registered in IL2CPP.");
-        var component = (T)Activator.CreateInstance(typeof(T), IntPtr.Zero);
-        component.name = name;
-        return component;
+        return (T)Activator.CreateInstance(typeof(T), IntPtr.Zero);
     }
 }
 
