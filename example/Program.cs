@@ -26,7 +26,7 @@ public static class Program
 
         Paths.PluginPath = args[0];
         GameData.Instance = new GameData();
-        SoundManager.Instance = new SoundManager { MusicChannel = new AudioMixerGroup { name = "Music" } };
+        SoundManager.Instance = new SoundManager { MusicChannel = new AudioMixerGroup() };
         new DanganronpaVotesPlugin().Load();
 
         var players = new Dictionary<string, GameData.PlayerInfo>();
