@@ -7,8 +7,8 @@ namespace DanganronpaVotes;
 public static class WavUtility
 {
     // Parses a PCM WAV file from raw bytes. Returns samples normalized to [-1, 1],
-    // or false on failure. Handles 8/16/32-bit integer PCM, finds the data chunk by
-    // scanning rather than hard-coding offset 44.
+    // or false on failure. Handles 8/16/32-bit integer PCM and rejects other formats such as
+    // float; finds the data chunk by scanning rather than hard-coding offset 44.
     public static bool TryParse(byte[] fileBytes, out float[] samples, out int channels, out int sampleRate)
     {
         samples = null;
@@ -23,6 +23,7 @@ public static class WavUtility
         string wave = Encoding.ASCII.GetString(fileBytes, 8, 4);
         if (riff != "RIFF" || wave != "WAVE") return false;
 
+        int formatTag = 0;
         int bitsPerSample = 0;
         int dataOffset = -1;
         int dataSize = 0;
@@ -38,7 +39,9 @@ public static class WavUtility
             if (chunkId == "fmt ")
             {
                 // Fields from the chunk start: format tag at 0, channels at 2, sample rate at 4,
-                // bits per sample at 14.
+                // bits per sample at 14. An extensible format (0xFFFE) keeps the real tag at 24.
+                formatTag = BitConverter.ToUInt16(fileBytes, chunkData);
+                if (formatTag == 0xFFFE && chunkSize >= 40) formatTag = BitConverter.ToUInt16(fileBytes, chunkData + 24);
                 channels = BitConverter.ToInt16(fileBytes, chunkData + 2);
                 sampleRate = BitConverter.ToInt32(fileBytes, chunkData + 4);
                 bitsPerSample = BitConverter.ToInt16(fileBytes, chunkData + 14);
@@ -67,6 +70,7 @@ public static class WavUtility
         }
 
         if (dataOffset < 0 || channels <= 0 || sampleRate <= 0) return false;
+        if (formatTag != 1) return false;
         if (bitsPerSample <= 0) return false;
 
         // Integer division, so 12 or 24 bit fall through to the default case and fail; 4 bit gives

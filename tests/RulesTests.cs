@@ -63,12 +63,17 @@ public class WavParseTests
     }
 
     [Fact]
-    public void RejectsANonRiffFileAnd24Bit()
+    public void RejectsANonRiffFile24BitAndFloat()
     {
         byte[] file = TestWav.Make(16, 1, 8000, TestWav.Pcm16(1, 2));
         file[0] = (byte)'X';
         Assert.False(WavUtility.TryParse(file, out _, out _, out _));
         Assert.False(WavUtility.TryParse(TestWav.Make(24, 1, 8000, new byte[6]), out _, out _, out _));
+
+        // Format tag 3 is 32-bit float, whose bit patterns are not integer samples.
+        file = TestWav.Make(32, 1, 8000, BitConverter.GetBytes(0.5f));
+        file[20] = 3;
+        Assert.False(WavUtility.TryParse(file, out _, out _, out _));
     }
 }
 
