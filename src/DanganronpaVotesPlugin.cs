@@ -544,6 +544,8 @@ public class DanganronpaVotesPlugin : BasePlugin
         if (!_meetingActive) return;
 
         Log.LogInfo("A player left the game, recalculating the tension level.");
+        // A local vote's muffle carries over to a new track that the recalculation switches to.
+        _pendingLocalVoteMuffle |= _isMuffled;
         UpdateVoteMusic("Recalculation after a player left");
     }
 
@@ -564,8 +566,9 @@ public class DanganronpaVotesPlugin : BasePlugin
             Log.LogInfo($"Match snapshot set: {_matchTotalImpostors} initial impostors / {_matchTotalCrewmates} initial crewmates.");
         }
 
-        // Fewer alive players than at the start means somebody has died.
-        if (aliveCrewmates < _matchTotalCrewmates || aliveImpostors < _matchTotalImpostors)
+        // Fewer alive players than connected ones means somebody has died; a player who left is
+        // in neither count, so a disconnect is not taken for a death.
+        if (aliveCrewmates < totalCrewmates || aliveImpostors < totalImpostors)
             _anyDeathObservedThisMatch = true;
         bool firstVoteWithoutDeaths = _isFirstMeetingOfMatch && !_anyDeathObservedThisMatch;
 
@@ -581,9 +584,11 @@ public class DanganronpaVotesPlugin : BasePlugin
 
         // If the local player is already a ghost when the meeting starts, the music goes muffled
         // right away, same as if they'd just cast a vote (or as soon as the muffled version is ready).
-        if (IsLocalPlayerGhost() && TryApplyMuffle())
+        // A vote still pending, or carried over from the track before, is applied the same way.
+        if ((IsLocalPlayerGhost() || _pendingLocalVoteMuffle) && TryApplyMuffle())
         {
-            Log.LogInfo("You are a ghost: music muffled from the start of the voting.");
+            _pendingLocalVoteMuffle = false;
+            Log.LogInfo(IsLocalPlayerGhost() ? "You are a ghost: music muffled from the start of the voting." : "Pending vote: music muffled on the new track.");
         }
     }
 
@@ -620,8 +625,8 @@ public class DanganronpaVotesPlugin : BasePlugin
         }
 
         _currentTrackName = track;
-        // A newly switched track always starts clean. A ghost is muffled again by UpdateVoteMusic,
-        // or by PollPendingMuffleClips once the muffled clip is ready.
+        // A newly switched track always starts clean. A ghost or a voter is muffled again by
+        // UpdateVoteMusic, or by PollPendingMuffleClips once the muffled clip is ready.
         _isMuffled = false;
     }
 

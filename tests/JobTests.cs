@@ -85,27 +85,28 @@ public class JobTests
     public void APlayerLeavingReevaluatesTheTrackDuringAMeetingOnly()
     {
         var players = _plugin.NewMatch(crewmates: 4, impostors: 2);
+        players[3].IsDead = true;
         var client = new AmongUsClient();
         new MeetingHud().Start();
         Frames(2f);
 
-        // 3 crewmates and 2 impostors are left: tense, with the first meeting's bonus.
+        // 2 crewmates and 2 impostors are left: climax, even with the first meeting's bonus.
         players[1].Disconnected = true;
         client.OnPlayerLeft();
-        Assert.Equal(new[] { "trial_calm.wav", "trial_tense.wav" }, Playing());
+        Assert.Equal(new[] { "trial_climax.wav", "trial_tense.wav" }, Playing());
         Frames(2f);
         new PlayerVoteArea().VoteForMe();
-        Until(() => Playing().SequenceEqual(new[] { "trial_tense.wav_muffled" }));
+        Until(() => Playing().SequenceEqual(new[] { "trial_climax.wav_muffled" }));
 
-        // 3 crewmates and 1 impostor: still tense, so the muffled track plays on.
-        players[5].Disconnected = true;
+        // 1 crewmate and 2 impostors: still climax, so the muffled track plays on.
+        players[2].Disconnected = true;
         client.OnPlayerLeft();
-        Assert.Equal(new[] { "trial_tense.wav_muffled" }, Playing());
+        Assert.Equal(new[] { "trial_climax.wav_muffled" }, Playing());
 
         var meeting = new MeetingHud();
         meeting.Close();
         Frames(1.5f);
-        players[2].Disconnected = true;
+        players[5].Disconnected = true;
         client.OnPlayerLeft();
         Assert.Empty(Playing());
     }
