@@ -374,10 +374,10 @@ public class DanganronpaVotesPlugin : BasePlugin
             }
 
             var clip = WavUtility.CreateClip(track, samples, channels, sampleRate);
-            // The muffled version is queued right after the clean clip loads, so it is usually
-            // ready before the player votes.
             _cleanClipCache[track] = clip;
 
+            // The muffled version is queued right after the clean clip loads, so it is usually
+            // ready before the player votes.
             EnsureMuffledClipQueued(track, samples, channels, sampleRate);
             return clip;
         }
@@ -389,7 +389,7 @@ public class DanganronpaVotesPlugin : BasePlugin
     }
 
     // Processes the low-pass filter in a background thread so loading a track doesn't stall the
-    // game. LowPassFilter only reads the source samples to compute a new array, so running it
+    // game. ApplyLowPass only reads the source samples to compute a new array, so running it
     // outside the main thread is safe; building the AudioClip (which IS engine code) still has
     // to happen on the main thread with the result of the task, see PollPendingMuffleClips.
     private static void EnsureMuffledClipQueued(string track, float[] samples, int channels, int sampleRate)
@@ -444,11 +444,8 @@ public class DanganronpaVotesPlugin : BasePlugin
             // If the player is a ghost or cast a vote while this was being processed, and the
             // music is still on the same track, switch to the muffled version now. If the track
             // has changed in the meantime, the muffled version gets reused later from the cache.
-            bool localIsGhost  = IsLocalPlayerGhost();
-            bool hasPendingVote = _pendingLocalVoteMuffle;
-            // The muffle is only applied if it still concerns the track that is playing now;
-            // otherwise the clip just waits in the cache.
-            if (track == _currentTrackName && !_isMuffled && (localIsGhost || hasPendingVote) && TryApplyMuffle())
+            bool localIsGhost = IsLocalPlayerGhost();
+            if (track == _currentTrackName && !_isMuffled && (localIsGhost || _pendingLocalVoteMuffle) && TryApplyMuffle())
             {
                 // Cleared only when the muffle actually went through, so a vote that is still
                 // pending keeps waiting for a later clip.
@@ -525,8 +522,6 @@ public class DanganronpaVotesPlugin : BasePlugin
         // switches to the muffled version as soon as it is ready.
         if (!TryApplyMuffle())
         {
-            // The muffled version may not have been generated yet: PollPendingMuffleClips
-            // switches to it as soon as it's ready.
             _pendingLocalVoteMuffle = true;
             Log.LogInfo($"OnLocalVoteCast: not applied yet (runner/track is null, nothing playing, already muffled, or the muffled version of '{_currentTrackName}' is not ready yet); it stays pending and will be applied once ready.");
         }
